@@ -1,0 +1,12 @@
+CREATE TABLE WF_SubProgress (ID int IDENTITY(1,1) PRIMARY KEY, SubProgressID int, ProgressID bigint, FlowID int, StepID int, UserID bigint, OperatorStatus int, StartDate datetime, DealDate datetime, Advice nvarchar(2000), MessageID bigint);
+CREATE TABLE WF_FlowStep (FlowID int, StepID int, StepName nvarchar(100), InterfaceID int, StepFlag int);
+CREATE TABLE WF_StepUser (ID int IDENTITY(1,1) PRIMARY KEY, FlowID int, StepID int, UserID bigint, UserType int DEFAULT 0, UserRange int DEFAULT 0, CreateUserID bigint);
+CREATE TABLE WF_ProgressUser (ProgressID bigint, FlowID int, StepID int, UserID bigint);
+CREATE TABLE System_Users (UserID bigint, UserName nvarchar(50), DepartmentID int, Asign nvarchar(50), Business bigint, IsDifficulty int, UserStatus int);
+CREATE TABLE System_Department (DepartmentID int, DepartmentName nvarchar(100), AncestorName nvarchar(200));
+CREATE TABLE System_UserDepartment (UserID bigint, BusinessID bigint);
+CREATE TABLE System_ParamValue (ParamTypeID varchar(20), ParamValue varchar(50), ParamValueName nvarchar(100));
+CREATE TABLE CRM_HouseInfo (ID bigint, AncestorID varchar(500));
+CREATE TABLE CRM_OperatorHouse (OperatorCode bigint, HouseID bigint, AncestorID varchar(500));
+CREATE TABLE SR_UserWorkload_Summary (UserID bigint, ProcessingCount int, WaitProcessCount int);
+CREATE TABLE SR_UserDayWorkload_Summary (UserID bigint, SummaryDateTime datetime, ProcessedCount int);
