@@ -7,10 +7,13 @@ using System.Data.SqlClient;
 namespace COSystemLib.Base
 {
 	/// <summary>
-	/// 数据访问:连接串COSystem及其提供程序
+	/// 数据访问:连接串COSystem及其提供程序(首次使用时读取一次)
 	/// </summary>
 	public class DataSource
 	{
+		private static readonly ConnectionStringSettings Settings = ConfigurationManager.ConnectionStrings["COSystem"];
+		private static readonly DbProviderFactory Factory = DbProviderFactories.GetFactory(Settings.ProviderName);
+
 		/// <summary>
 		/// 查询,结果填入table
 		/// </summary>
@@ -30,19 +33,17 @@ namespace COSystemLib.Base
 
 		private static int Run(string sql, ParameterList parms, DataTable table)
 		{
-			ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings["COSystem"];
-			DbProviderFactory factory = DbProviderFactories.GetFactory(settings.ProviderName);
-			using (DbConnection connection = factory.CreateConnection())
-			using (DbCommand command = factory.CreateCommand())
+			using (DbConnection connection = Factory.CreateConnection())
+			using (DbCommand command = Factory.CreateCommand())
 			{
-				connection.ConnectionString = settings.ConnectionString;
+				connection.ConnectionString = Settings.ConnectionString;
 				command.Connection = connection;
 				command.CommandText = sql;
 				if (parms != null)
 				{
 					foreach (SqlParameter item in parms.Items)
 					{
-						DbParameter parm = factory.CreateParameter();
+						DbParameter parm = Factory.CreateParameter();
 						parm.ParameterName = item.ParameterName;
 						parm.Value = item.Value ?? DBNull.Value;
 						parm.Size = item.Size;
@@ -52,7 +53,7 @@ namespace COSystemLib.Base
 				}
 				connection.Open();
 				if (table == null) return command.ExecuteNonQuery();
-				DbDataAdapter adapter = factory.CreateDataAdapter();
+				DbDataAdapter adapter = Factory.CreateDataAdapter();
 				adapter.SelectCommand = command;
 				return adapter.Fill(table);
 			}
