@@ -60,8 +60,6 @@ namespace WorkFlowLib
                 + " LEFT JOIN System_ParamValue p   WITH(NOLOCK) ON P.ParamValue = A.UserId and P.ParamTypeID='10400501' and A.UserType=1"
 				+ " WHERE A.FlowId = @FlowID AND A.StepId = @StepID ";
             // 设置查询的条件
-            this.Parameters.addConditions("AND", "flowID=" + flowID);
-            this.Parameters.addConditions("AND", "stepID=" + stepID);
 
             ParameterList parms = new ParameterList();
             parms.addParameter("@FlowID", SqlDbType.VarChar, 50, flowID);
