@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
 using System.Diagnostics;
 using COSystemLib.Base;
 
@@ -88,17 +87,11 @@ namespace COSystemLib
 
 		private string BuildSql(OperatorType operatorType)
 		{
-			List<string> names = new List<string>();
-			List<string> sets = new List<string>();
-			foreach (SqlParameter parm in Parameters.Items)
-			{
-				names.Add(parm.ParameterName);
-				sets.Add(parm.ParameterName.TrimStart('@') + "=" + parm.ParameterName);
-			}
+			List<string> names = Parameters.Items.ConvertAll(parm => parm.ParameterName);
 			if (operatorType == OperatorType.Insert)
 				return "INSERT INTO " + TableName + " (" + string.Join(", ", names).Replace("@", "") + ") VALUES (" + string.Join(", ", names) + ")";
 			if (operatorType == OperatorType.Update)
-				return "UPDATE " + TableName + " SET " + string.Join(", ", sets) + " WHERE 1=1" + Parameters.Conditions;
+				return "UPDATE " + TableName + " SET " + string.Join(", ", names.ConvertAll(name => name.TrimStart('@') + "=" + name)) + " WHERE 1=1" + Parameters.Conditions;
 			return "DELETE FROM " + TableName + " WHERE 1=1" + Parameters.Conditions;
 		}
 	}
