@@ -92,6 +92,8 @@ namespace COSystemLib
 				return "INSERT INTO " + TableName + " (" + string.Join(", ", names).Replace("@", "") + ") VALUES (" + string.Join(", ", names) + ")";
 			if (operatorType == OperatorType.Update)
 				return "UPDATE " + TableName + " SET " + string.Join(", ", names.ConvertAll(name => name.TrimStart('@') + "=" + name)) + " WHERE 1=1" + Parameters.Conditions;
+			if (operatorType == OperatorType.Select)
+				return "SELECT * FROM " + TableName + " WHERE 1=1" + Parameters.Conditions;
 			return "DELETE FROM " + TableName + " WHERE 1=1" + Parameters.Conditions;
 		}
 	}
