@@ -66,6 +66,9 @@ namespace WorkFlowLib.Tests
 			subProgress.add("500", "7", "2", "22", "1", "2026-12-02", null, null, null);
 			subProgress.add("501", "7", "1", "23", "1", "2026-12-03", null, null, null);
 			Assert.Equal("1", Column(subProgress.queryHistory(501), "SubProgressID"));
+			subProgress.Parameters.addConditions("AND", "ProgressID=501");
+			Assert.Equal(1, subProgress.submit(OperatorType.Select));
+			Assert.Equal("23", Column(subProgress.ResultTable, "UserID"));
 
 			Assert.Equal(1, subProgress.update("4", null, "2026-12-05", null, null, 1));
 			DataTable row = subProgress.getInfo("500", "1", "21");
@@ -87,7 +90,8 @@ namespace WorkFlowLib.Tests
 			subProgress.add("500", "7", "1", "21", "4", "2026-12-01", null, null, null);
 			subProgress.add("501", "7", "1", "23", "1", "2026-12-03", null, null, null);
 
-			DataTable history = subProgress.queryHistory(500, 2);
+			Assert.Equal("审批", Column(subProgress.queryHistory(500, 2), "StepName"));
+			DataTable history = subProgress.queryHistory(500, 3);
 			Assert.Equal("审批,申请", Column(history, "StepName"));
 			Assert.Equal("12,11", Column(history, "InterfaceID"));
 			Assert.Equal("1,0", Column(history, "StepFlag"));

@@ -81,7 +81,7 @@ Where 1=1
 		{
 			string strSQL= @"Select S.*,FS.InterfaceID,Fs.StepName,FS.StepFlag from WF_SubProgress S  WITH(NOLOCK) 
 Left Join WF_FlowStep FS   WITH(NOLOCK) On S.FlowID=FS.FlowID And S.StepID=FS.StepID 
-Where S.ProgressID =" + ProgressID.ToString()+@" 
+Where S.ProgressID =" + ProgressID.ToString()+@" And S.SubProgressID<" + SubProgressID.ToString()+@"
 Order By S.SubProgressID ";
 			System.Data.DataTable objRetDataTable=new DataTable();
 			DataSource.Query(strSQL,null,objRetDataTable);
@@ -203,7 +203,8 @@ Order By S.SubProgressID ";
 			if(progressID!=null)
 			{
 				where = where 
-					+ "  AND progressID = " + progressID + "\n";
+					+ "  AND progressID = @progressID\n";
+				this.Parameters.addParameter("@progressID", SqlDbType.VarChar, 50, progressID);
 			}
 
 			string strSQL = "SELECT * FROM "+ this.TableName +"\n"
