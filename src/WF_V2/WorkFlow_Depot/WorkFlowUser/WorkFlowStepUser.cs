@@ -37,9 +37,11 @@ namespace WorkFlowLib
             + " LEFT JOIN System_Users B   WITH(NOLOCK) ON A.UserId = B.UserId and A.UserType=0  "
             + " LEFT JOIN System_Users B2   WITH(NOLOCK) ON A.CreateUserID = B2.UserId  " 
             + " LEFT JOIN System_ParamValue p   WITH(NOLOCK) ON P.ParamValue = A.UserId and P.ParamTypeID='10400501' and A.UserType=1"
-            + " WHERE A.FlowId = " + flowID + " AND A.StepId = " + stepID;
+            + " WHERE A.FlowId = @FlowID AND A.StepId = @StepID";
 			
 			// 设置查询的条件
+			this.Parameters.addParameter("@FlowID", SqlDbType.VarChar, 50, flowID);
+			this.Parameters.addParameter("@StepID", SqlDbType.VarChar, 50, stepID);
 			this.Parameters.addConditions("AND","flowID="+flowID);
 			this.Parameters.addConditions("AND","stepID="+stepID);
 			return submit(strSQL,OperatorType.Select);
@@ -262,8 +264,10 @@ END
             
 
             // 设置查询条件
-            this.Parameters.addConditions("AND","flowID="+ flowID);
-            this.Parameters.addConditions("AND","stepID="+ stepID );
+            this.Parameters.addParameter("@flowID", SqlDbType.VarChar, 50, flowID);
+            this.Parameters.addParameter("@stepID", SqlDbType.VarChar, 50, stepID);
+            this.Parameters.addConditions("AND","flowID=@flowID");
+            this.Parameters.addConditions("AND","stepID=@stepID");
             // 删除原有的记录
             this.submit(OperatorType.Delete,LoggerType.Operator);
 
@@ -317,7 +321,13 @@ END
             returnCode.Code = 100;
 
             // 设置要更新的条件
-            this.Parameters.addConditions("AND", "ID  in  (" + ID + ") ");
+            string[] IDs = ID.Split(',');
+            for (int i = 0; i < IDs.Length; i++)
+            {
+                this.Parameters.addParameter("@ID" + i, SqlDbType.VarChar, 50, IDs[i]);
+                IDs[i] = "@ID" + i;
+            }
+            this.Parameters.addConditions("AND", "ID  in  (" + string.Join(",", IDs) + ") ");
 
             // 在记录日志的情况下删除一条记录
             if (this.submit(OperatorType.Delete, LoggerType.Operator) < 0)
