@@ -212,9 +212,7 @@ END
                    "  left join SR_UserDayWorkload_Summary suds   WITH(NOLOCK) on suds.UserID=b.UserID  and SummaryDateTime>='" + strDate + "' and SummaryDateTime<'" + strDate1 + "'" +
                     " where  b.IsDifficulty!=3 and b.UserStatus!=2 and A.UserType=1 and A.FlowID=@FlowID and A.StepID=@StepID and C.HouseID=@PrecinctID";
 
-                string c = strSQL;
-
-                strSQL = c + " Union all select distinct A.UserID as BusinessId, B.UserID,B.UserName,B.Asign,A.UserType ,'其他' as ParamValueName " +
+                strSQL = strSQL + " Union all select distinct A.UserID as BusinessId, B.UserID,B.UserName,B.Asign,A.UserType ,'其他' as ParamValueName " +
                     ",  isnull(sus.ProcessingCount,0) as ProcessingCount,isnull(sus.WaitProcessCount,0) as WaitProcessCount, isnull(suds.ProcessedCount,0) as NowProcessedCount" +
                     ",sd.DepartmentID,sd.AncestorName as DepartmentName,'' as NameForUserType"+
                     " from  " +
